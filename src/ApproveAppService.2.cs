@@ -1,0 +1,265 @@
+using Abp.Application.Services.Dto;
+using Abp.UI;
+using Saas.Application.Dtos;
+using Saas.Auditing;
+using Saas.BillPushed;
+using Saas.BillPushed.Domain;
+using Saas.Dapper.Entities;
+using Saas.Domain.Authorization;
+using Saas.Domain.Services;
+using Saas.Dapper.Repositories;
+using Saas.Entities;
+using Saas.Replenishment;
+using Saas.Share;
+using System;
+using System.Collections.Generic;
+using Abp.Domain.Entities;
+using System.Threading.Tasks;
+
+namespace Saas.Application.Services
+{
+    /// <summary>
+    /// Base service for approvable documents with detail rows. It adds batch approve, unapprove and
+    /// delete, each guarded by a child permission and by per-record state checks.
+    /// </summary>
+    public abstract class ApproveAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TEntitiesKey, TGetAllInput>
+        : CrudAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey
+            , TCreateInputDto, TUpdateInputDto
+            , TEntities, TEntitiesDo, TEntitiesDto
+            , TEntitiesKey, TGetAllInput>, IApproveAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey
+            , TCreateInputDto, TUpdateInputDto
+            , TEntities, TEntitiesDo, TEntitiesDto
+            , TEntitiesKey, TGetAllInput>
+        where TEntity : class, IEntity<TPrimaryKey>, ISetCreateApproveState, IApproved
+        where TEntityDo : class, IEntity<TPrimaryKey>, IHasEntities<TEntitiesDo>
+        where TEntityDto : class, IEntityDto<TPrimaryKey>, IHasEntities<TEntitiesDto>
+        where TCreateInputDto : class
+        where TUpdateInputDto : class, IEntityDto<TPrimaryKey>
+        where TEntities : class, IEntity<TEntitiesKey>, IIsEntities<TPrimaryKey>
+        where TEntitiesDo : class, IEntity<TEntitiesKey>, IIsEntities<TPrimaryKey>
+        where TEntitiesDto : class, IEntityDto<TEntitiesKey>
+    {
+        private readonly IDapperBaseSelect<TEntity, TPrimaryKey, TEntities, TEntitiesKey> _dapperRepository;
+        private readonly IDomainServiceApprove<TEntity, TEntityDo, TPrimaryKey, TEntities, TEntitiesDo, TEntitiesKey> _managerment;
+
+        public ILinkDownBills LinkDownBills { get; set; }
+        /// <summary>
+        /// Override to return false when a document type should allow edits after approval.
+        /// </summary>
+        protected virtual bool CannotUpOfApproveAfter => true;
+
+        protected ApproveAppService(IDomainServiceApprove<TEntity, TEntityDo, TPrimaryKey, TEntities, TEntitiesDo, TEntitiesKey> managerment, IDapperBaseSelect<TEntity, TPrimaryKey, TEntities, TEntitiesKey> dapperRepository) : base(managerment, dapperRepository)
+        {
+            // Starts with the null link service so reversal checks work even when nothing is
+            // injected. The public setter lets a real implementation replace it.
+            LinkDownBills = NullLinkDownBills.Instance;
+            _managerment = managerment;
+            _dapperRepository = dapperRepository;
+        }
+
+        #region Approved
+
+        /// <summary>
+        /// 批量审核
+        /// </summary>
+        /// <param name="input"></param>
+        /// <returns></returns>
+        public virtual async Task<List<TEntityDto>> BatchApprovereAsync(ListKeyDto<TPrimaryKey> input)
+        {
+            CheckChildPermission(SaaChildPersEnum.ApprovalChild);
+            var result = new List<TEntityDto>();
+            try
+            {
+                foreach (var id in input.Ids)
+                {
+                    try
+                    {
+                        // The record is read and locked before its state is checked, so the state
+                        // check and the state change below act on the same locked row.
+                        var eo = await _dapperRepository.GetAndLockAsync(id);
+                        if (eo == null)
+                            throw new Exception(string.Format("找不到该对象Id:{0}", id));
+                        // Already approved records are skipped quietly and left out of the result,
+                        // so approving the same Id twice does not fail the batch.
+                        if (eo.State == ApproveState.Approved)
+                            continue;
+                        var b = await CheckBeforeApprovedAsync(eo);
+                        if (!b)
+                            throw new Exception(string.Format("Id:{0}审核前校验失败", id));
+                        var entityDo = await _managerment.ApprovedAsync(id, true);
+                        result.Add(MapToEntityDto(entityDo));
+                    }
+                    catch (Exception ex)
+                    {
+                        // Any failure stops the whole batch at this Id, and the Id is added to the
+                        // message. Records handled earlier in the loop are not rolled back here.
+                        throw new Exception(string.Format("[Id:{0}]{1}", id, ex.Message), ex);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // The outer catch turns every failure, including the Id-tagged one above, into a
+                // UserFriendlyException, so the caller gets one readable message.
+                throw new UserFriendlyException("审核失败!" + ex.Message, ex);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 审核前检查
+        /// </summary>
+        /// <param name="entity"></param>
+        /// <returns></returns>
+        protected virtual async Task<bool> CheckBeforeApprovedAsync(TEntity entity)
+        {
+            return true;
+        }
+
+        #endregion
+
+        #region UnApproved
+        /// <summary>
+        /// 批量反审核
+        /// </summary>
+        /// <param name="input"></param>
+        /// <returns></returns>
+        public virtual async Task<List<TEntityDto>> BatchUnApprovereAsync(ListKeyDto<TPrimaryKey> input)
+        {
+            CheckChildPermission(SaaChildPersEnum.UnApproveChild);
+            var result = new List<TEntityDto>();
+            try
+            {
+                foreach (var id in input.Ids)
+                {
+                    try
+                    {
+                        var eo = await _dapperRepository.GetAndLockAsync(id);
+                        if (eo == null)
+                            throw new Exception(string.Format("找不到该对象Id:{0}", id));
+                        // Records that are already unapproved are skipped the same way and are not
+                        // returned in the result.
+                        if (eo.State == ApproveState.UnPproved)
+                            continue;
+                        var b = await CheckBeforeUnApprovedAsync(eo);
+                        if (!b)
+                            throw new Exception(string.Format("Id:{0}反审核前校验失败", id));
+                        var entityDo = await _managerment.UnApprovedAsync(id, true);
+                        result.Add(MapToEntityDto(entityDo));
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new Exception(string.Format("[Id:{0}]{1}", id, ex.Message), ex);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new UserFriendlyException("反审核失败!" + ex.Message, ex);
+            }
+            return result;
+        }
+        #endregion
+
+        protected override async Task<List<TEntitiesDto>> GetEntitiesDtoAsync(TPrimaryKey fid)
+        {
+            var bo = await _dapperRepository.GetEntitiesAsync(fid);
+            return MapToEntitiesDtos(bo);
+        }
+        /// <summary>
+        /// 批量删除
+        /// </summary>
+        /// <param name="input"></param>
+        /// <returns></returns>
+        public override async Task BatchDeleteAsync(ListKeyDto<TPrimaryKey> input)
+        {
+            CheckChildPermission(SaaChildPersEnum.DelChild);
+            try
+            {
+                foreach (var id in input.Ids)
+                {
+                    try
+                    {
+                        // Unlike approve and unapprove, delete reads the record without locking
+                        // it.
+                        var entity = await _dapperRepository.GetAsync(id);
+                        if (entity == null)
+                            throw new UserFriendlyException("单据已被删除,请刷新!");
+                        // Only records in the UnPproved state can be deleted. Any other state
+                        // stops the batch at this Id.
+                        if (entity.State != ApproveState.UnPproved)
+                            throw new Exception("单据已审核,不可删除!");
+                        var b = await CheckBeforeDeletingAsync(entity);
+                        // When the pre-delete check returns false, the record is left alone
+                        // without an error, and the loop moves on to the next Id.
+                        if (b)
+                        {
+                            await _managerment.DeleteAsync(id);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new Exception(string.Format("[Id:{0}]{1}", id, ex.Message), ex);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new UserFriendlyException("删除失败!" + ex.Message, ex);
+            }
+        }
+
+        protected virtual async Task<bool> CheckBeforeUnApprovedAsync(TEntity entity)
+        {
+            // If any downstream document is linked to this one, reversal is refused with an
+            // exception rather than a false result. With the default NullLinkDownBills instance
+            // this check depends only on what that instance returns.
+            var downs = await LinkDownBills.GetDownAssociatedAsync(entity);
+            if (downs != null && downs.Count > 0)
+                throw new Exception("已有下游段单据,不允许反审核.");
+            return true;
+        }
+        protected override async Task<TEntityDo> CheckEntityDoWithValueAsync(TEntityDo entityDo)
+        {
+            // Editing an approved record is refused before the base checks run, unless a subclass
+            // turns CannotUpOfApproveAfter off.
+            if (CannotUpOfApproveAfter)
+                await CheckNotUpOfApprovedAsync(entityDo);
+
+            await base.CheckEntityDoWithValueAsync(entityDo);
+            // Detail rows are filled in after the header checks, one SaasReplenish.Replenish call
+            // per row.
+            await CheckEntitiesDoWithValueAsync(entityDo);
+            return entityDo;
+        }
+
+        protected virtual async Task CheckEntitiesDoWithValueAsync(TEntityDo entityDo)
+        {
+            foreach (var entitiesDo in entityDo.Entities)
+            {
+                SaasReplenish.Replenish(entitiesDo);
+            }
+        }
+
+        /// <summary>
+        /// 检查是否更改审核后的数据
+        /// </summary>
+        /// <param name="entityDo"></param>
+        /// <returns></returns>
+        protected virtual async Task<TEntityDo> CheckNotUpOfApprovedAsync(TEntityDo entityDo)
+        {
+            // Only entities whose Id is an int are checked, and only when the Id is non-zero, so a
+            // new record with Id 0 skips the lookup. Any other key type passes through unchecked.
+            if (entityDo is IEntity<int> ei && ei.Id != 0)
+            {
+                var en = await _dapperRepository.GetAsync(entityDo.Id);
+                if (en == null)
+                    throw new UserFriendlyException("单据已被删除,请刷新!");
+                if (en.State == ApproveState.Approved)
+                    throw new UserFriendlyException("单据已经审核,不可更改!");
+            }
+            return entityDo;
+        }
+
+    }
+}
