@@ -5,7 +5,6 @@ using Abp.UI;
 using Mirero.Saas.Application.Dtos;
 using Saas.Dapper.Repositories;
 using Saas.Entities;
-using Saas.Domain.Repositories;
 using Saas.Domain.Services;
 using System;
 using System.Threading.Tasks;

@@ -42,7 +42,7 @@ namespace Saas.Application.Services
         {
             // Read access is checked before the lookup, so a caller without rights gets a
             // permission error even for an Id that does not exist.
-            CheckChildPermission(SaaChildPersEnum.Int);
+            CheckChildPermission(SaaChildPersEnum.Query);
             var item = await _dapperRepository.GetAsync(input.Id);
             // A missing record becomes a user-facing message rather than a null result.
             if (item == null) throw new UserFriendlyException("单据不存在!");
@@ -56,7 +56,7 @@ namespace Saas.Application.Services
         /// <returns></returns>
         public virtual async Task<PagedResultDto<TEntityDto>> GetPagedAsync(TGetAllInput input)
         {
-            CheckChildPermission(SaaChildPersEnum.Int);
+            CheckChildPermission(SaaChildPersEnum.Query);
             return await GetAllPagedAsync(input);
         }
 

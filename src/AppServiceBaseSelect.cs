@@ -6,7 +6,6 @@ using Saas.Application.Services.Dto;
 using Saas.Dapper.Entities;
 using Saas.Dapper.Repositories;
 using Saas.Domain.Authorization;
-using Saas.Domain.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,14 +3,11 @@ using Abp.UI;
 using Saas.Application.Dtos;
 using Saas.Auditing;
 using Saas.BillPushed;
-using Saas.BillPushed.Domain;
 using Saas.Dapper.Entities;
 using Saas.Domain.Authorization;
 using Saas.Domain.Services;
 using Saas.Dapper.Repositories;
 using Saas.Entities;
-using Saas.Replenishment;
-using Saas.Share;
 using System;
 using System.Collections.Generic;
 using Abp.Domain.Entities;
@@ -66,7 +63,7 @@ namespace Saas.Application.Services
         /// <returns></returns>
         public virtual async Task<List<TEntityDto>> BatchApprovereAsync(ListKeyDto<TPrimaryKey> input)
         {
-            CheckChildPermission(SaaChildPersEnum.ApprovalChild);
+            CheckChildPermission(SaaChildPersEnum.Approve);
             var result = new List<TEntityDto>();
             try
             {
@@ -81,7 +78,7 @@ namespace Saas.Application.Services
                             throw new Exception(string.Format("找不到该对象Id:{0}", id));
                         // Already approved records are skipped quietly and left out of the result,
                         // so approving the same Id twice does not fail the batch.
-                        if (eo.State == ApproveState.Approved)
+                        if (eo.State == ApproveState.已审核)
                             continue;
                         var b = await CheckBeforeApprovedAsync(eo);
                         if (!b)
@@ -126,7 +123,7 @@ namespace Saas.Application.Services
         /// <returns></returns>
         public virtual async Task<List<TEntityDto>> BatchUnApprovereAsync(ListKeyDto<TPrimaryKey> input)
         {
-            CheckChildPermission(SaaChildPersEnum.UnApproveChild);
+            CheckChildPermission(SaaChildPersEnum.UpApprove);
             var result = new List<TEntityDto>();
             try
             {
@@ -139,7 +136,7 @@ namespace Saas.Application.Services
                             throw new Exception(string.Format("找不到该对象Id:{0}", id));
                         // Records that are already unapproved are skipped the same way and are not
                         // returned in the result.
-                        if (eo.State == ApproveState.UnPproved)
+                        if (eo.State == ApproveState.未审核)
                             continue;
                         var b = await CheckBeforeUnApprovedAsync(eo);
                         if (!b)
@@ -173,7 +170,7 @@ namespace Saas.Application.Services
         /// <returns></returns>
         public override async Task BatchDeleteAsync(ListKeyDto<TPrimaryKey> input)
         {
-            CheckChildPermission(SaaChildPersEnum.DelChild);
+            CheckChildPermission(SaaChildPersEnum.Delete);
             try
             {
                 foreach (var id in input.Ids)
@@ -187,7 +184,7 @@ namespace Saas.Application.Services
                             throw new UserFriendlyException("单据已被删除,请刷新!");
                         // Only records in the UnPproved state can be deleted. Any other state
                         // stops the batch at this Id.
-                        if (entity.State != ApproveState.UnPproved)
+                        if (entity.State != ApproveState.未审核)
                             throw new Exception("单据已审核,不可删除!");
                         var b = await CheckBeforeDeletingAsync(entity);
                         // When the pre-delete check returns false, the record is left alone
@@ -255,7 +252,7 @@ namespace Saas.Application.Services
                 var en = await _dapperRepository.GetAsync(entityDo.Id);
                 if (en == null)
                     throw new UserFriendlyException("单据已被删除,请刷新!");
-                if (en.State == ApproveState.Approved)
+                if (en.State == ApproveState.已审核)
                     throw new UserFriendlyException("单据已经审核,不可更改!");
             }
             return entityDo;

@@ -1,4 +1,5 @@
 using Abp.Application.Services.Dto;
+using Abp.Domain.Entities;
 using Saas.Application.Dtos;
 using Saas.Auditing;
 using Saas.Dapper.Entities;
@@ -6,8 +7,6 @@ using Saas.Dapper.Repositories;
 using Saas.Domain.Authorization;
 using Saas.Domain.Services;
 using Saas.Entities;
-using Saas.Share;
-using Saas.Thead;
 using System;
 using System.Threading.Tasks;
 
@@ -87,7 +86,7 @@ namespace Saas.Application.Services
                             throw new Exception($"请勿重复操作！");
                         }
                         // Only fully approved documents can be closed or reopened.
-                        if (x.State != ApproveState.Approveed)
+                        if (x.State != ApproveState.已审核)
                         {
                             throw new Exception($"单据[{x.Id}]未审核!");
                         }

@@ -1,11 +1,11 @@
 using Abp.Application.Services.Dto;
+using Abp.Domain.Entities;
 using Saas.Auditing;
 using Saas.Dapper.Entities;
 using Saas.Dapper.Repositories;
 using Saas.Domain.Authorization;
 using Saas.Domain.Services;
 using Saas.Entities;
-using Saas.Thead;
 using System;
 using System.Threading.Tasks;
 using Mirero.Saas.Application.Dtos;

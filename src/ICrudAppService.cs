@@ -1,5 +1,6 @@
 using Abp.Application.Services;
 using Abp.Application.Services.Dto;
+using Abp.Domain.Entities;
 using Saas.Application.Dtos;
 using Saas.Dapper.Entities;
 using System.Threading.Tasks;

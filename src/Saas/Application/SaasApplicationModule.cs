@@ -9,7 +9,7 @@ namespace Saas.Application
     /// ABP initializes the domain module before this one, so its registrations are available when
     /// this module's services are registered.
     /// </summary>
-    [DependsOn(typeof(MireroSaasCoreDomainModule))]
+    [DependsOn(typeof(MireroSaasCoreDomainModule), typeof(Abp.AutoMapper.AbpAutoMapperModule))]
     public class SaasApplicationModule : AbpModule
     {
         /// <summary>
