@@ -18,7 +18,7 @@ namespace Saas.Example
     public abstract class MemoryStore<T> : IDapperBaseSelect<T, int>, ICudDomainService<T, int>, ISingletonDependency
         where T : class, IEntity<int>
     {
-        public List<T> Rows { get; } = new List<T>();
+        protected List<T> Rows { get; } = new List<T>();
         private int _lastId;
 
         public Task<T> GetAsync(int id)
