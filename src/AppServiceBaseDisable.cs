@@ -5,6 +5,7 @@ using Abp.UI;
 using Mirero.Saas.Application.Dtos;
 using Saas.Dapper.Repositories;
 using Saas.Entities;
+using Saas.Domain.Authorization;
 using Saas.Domain.Services;
 using System;
 using System.Threading.Tasks;
@@ -40,6 +41,7 @@ namespace Saas.Application.Services
         /// <returns></returns>
         public virtual async Task BatchSetDisabledAsync(DisabedListKeyDto<TPrimaryKey> input)
         {
+            CheckChildPermission(SaaChildPersEnum.BatchSetDisabledState);
             try
             {
                 // Ids are handled one at a time with no rollback here, so a failure part-way

@@ -177,9 +177,9 @@ namespace Saas.Application.Services
                 {
                     try
                     {
-                        // Unlike approve and unapprove, delete reads the record without locking
-                        // it.
-                        var entity = await _dapperRepository.GetAsync(id);
+                        // Like approve and unapprove, delete reads and locks the record, so the
+                        // state check and the delete act on the same locked row.
+                        var entity = await _dapperRepository.GetAndLockAsync(id);
                         if (entity == null)
                             throw new UserFriendlyException("单据已被删除,请刷新!");
                         // Only records in the UnPproved state can be deleted. Any other state
@@ -245,9 +245,9 @@ namespace Saas.Application.Services
         /// <returns></returns>
         protected virtual async Task<TEntityDo> CheckNotUpOfApprovedAsync(TEntityDo entityDo)
         {
-            // Only entities whose Id is an int are checked, and only when the Id is non-zero, so a
-            // new record with Id 0 skips the lookup. Any other key type passes through unchecked.
-            if (entityDo is IEntity<int> ei && ei.Id != 0)
+            // Only an entity whose Id is set is checked, so a new record with the default Id skips
+            // the lookup.
+            if (!EqualityComparer<TPrimaryKey>.Default.Equals(entityDo.Id, default))
             {
                 var en = await _dapperRepository.GetAsync(entityDo.Id);
                 if (en == null)

@@ -181,7 +181,7 @@ namespace Saas.Application.Services
         protected override async Task<TEntityDo> CheckEntityDoWithValueAsync(TEntityDo entityDo)
         {
             //更新 
-            if (entityDo is IEntity<int> doInt && doInt.Id != 0)
+            if (!EqualityComparer<TPrimaryKey>.Default.Equals(entityDo.Id, default))
             {
                 var entity = await _dapperRepository.GetAsync(entityDo.Id);
                 if (entity == null)
@@ -207,8 +207,8 @@ namespace Saas.Application.Services
                 {
                     try
                     {
-                        // Unlike approve and unapprove, deletion reads without a lock.
-                        var entity = await _dapperRepository.GetAsync(id);
+                        // Like approve and unapprove, deletion reads and locks the row first.
+                        var entity = await _dapperRepository.GetAndLockAsync(id);
                         if (entity == null)
                             throw new UserFriendlyException("单据已被删除,请刷新!");
 

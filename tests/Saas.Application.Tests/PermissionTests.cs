@@ -1,6 +1,7 @@
 using Abp;
 using Abp.Application.Services.Dto;
 using Abp.Authorization;
+using Abp.Dependency;
 using Castle.MicroKernel.Registration;
 using Mirero.Saas.Application.Dtos;
 using Saas.Application.Dtos;
@@ -24,6 +25,7 @@ namespace Saas.Application.Tests
         {
             base.PreInitialize();
             LocalIocManager.IocContainer.Register(Component.For<IPermissionChecker>().Instance(_checker).IsDefault());
+            LocalIocManager.Register<CheckedProductAppService>(DependencyLifeStyle.Transient);
         }
 
         [Fact]
@@ -38,12 +40,13 @@ namespace Saas.Application.Tests
             await Orders.BatchDeleteAsync(Keys(order.Id));
             var customer = await CreateCustomerAsync("Acme");
             await Customers.BatchSetDisabledAsync(new DisabedListKeyDto<int> { Ids = new List<int> { customer.Id }, IsDisabled = true });
+            await Resolve<CheckedProductAppService>().BatchSetDisabledAsync(new DisabedListKeyDto<int> { Ids = new List<int>(), IsDisabled = true });
 
             await Assert.ThrowsAsync<AbpAuthorizationException>(() => Orders.BatchSetClosedAsync(new ClosedListKeyDto<int> { Ids = new List<int>(), IsClosed = true }));
             Assert.Equal(new[]
             {
                 "Orders.Create", "Orders.Query", "Orders.Query", "Orders.Update", "Orders.Approve", "Orders.UnApprove",
-                "Orders.Delete", "Customers.Create", "Customers.Disable", "Orders.Close"
+                "Orders.Delete", "Customers.Create", "Customers.Disable", "Products.Disable", "Orders.Close"
             }, _checker.Asked);
         }
 
@@ -58,6 +61,15 @@ namespace Saas.Application.Tests
 
             Assert.Empty(_checker.Asked);
             await Assert.ThrowsAsync<AbpAuthorizationException>(() => CreateCustomerAsync("Acme"));
+        }
+
+        public class CheckedProductAppService : ProductAppService
+        {
+            public CheckedProductAppService(ProductStore store) : base(store)
+            {
+            }
+
+            protected override bool MustCheckPermission => true;
         }
 
         private class RecordingChecker : IPermissionChecker
