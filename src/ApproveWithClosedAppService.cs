@@ -122,4 +122,47 @@ namespace Saas.Application.Services
             return true;
         }
     }
+
+    /// <summary>
+    /// Fixes both the header and line primary key types to int.
+    /// </summary>
+    public abstract class ApproveWithClosedAppService<
+        TEntity, TEntityDo, TEntityDto,
+        TCreateInputDto, TUpdateInputDto,
+        TEntities, TEntitiesDo, TEntitiesDto,
+        TGetAllInput>
+        :
+        ApproveWithClosedAppService<
+            TEntity, TEntityDo, TEntityDto,
+            int, TCreateInputDto, TUpdateInputDto,
+            TEntities, TEntitiesDo, TEntitiesDto,
+            int, TGetAllInput>,
+        IApproveWithClosedAppService<
+            TEntity, TEntityDo, TEntityDto,
+            TCreateInputDto, TUpdateInputDto,
+            TEntities, TEntitiesDo, TEntitiesDto,
+            TGetAllInput>,
+        IApproveWithClosedAppService<
+            TEntity, TEntityDo, TEntityDto,
+            int, TCreateInputDto, TUpdateInputDto,
+            TEntities, TEntitiesDo, TEntitiesDto,
+            int, TGetAllInput>
+        where TEntity : class, IEntity<int>, ISetCreateApproveState, IApproved, IHasClosed
+        where TEntityDo : class, IEntity<int>, IHasEntities<TEntitiesDo>
+        where TEntityDto : class, IEntityDto<int>, IHasEntities<TEntitiesDto>
+        where TCreateInputDto : class
+        where TUpdateInputDto : class, IEntityDto<int>
+        where TEntities : class, IEntity<int>, IIsEntities<int>
+        where TEntitiesDo : class, IEntity<int>, IIsEntities<int>
+        where TEntitiesDto : class, IEntityDto<int>
+    {
+        #region 基础设施
+        public ApproveWithClosedAppService(IDomainServiceApproveWithClosed<TEntity, TEntityDo, int
+            , TEntities, TEntitiesDo, int> managerment,
+            IDapperBaseSelect<TEntity, int, TEntities, int> dapperRepository)
+            : base(managerment, dapperRepository)
+        {
+        }
+        #endregion
+    }
 }

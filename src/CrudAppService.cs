@@ -1,150 +1,246 @@
+using Abp.Application.Services;
 using Abp.Application.Services.Dto;
+using Abp.Authorization;
 using Abp.Domain.Entities;
+using Abp.UI;
 using Saas.Application.Dtos;
-using Saas.Dapper.Entities;
+using Saas.Domain.Authorization;
 using Saas.Domain.Services;
+using Saas.Dapper.Entities;
+using Saas.Dapper.Repositories;
+using Saas.Entities;
+using Saas.Replenishment.Services;
 using System;
 using System.Threading.Tasks;
-using Saas.Dapper.Repositories;
-using Saas.Domain.Authorization;
-using Saas.Replenishment.Services;
-using Abp.UI;
 
 namespace Saas.Application.Services
 {
-    public abstract class CrudAppService<TEntity, TEntityDo, TEntityDto, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TGetAllInput> :
-        CrudAppService<TEntity, TEntityDo, TEntityDto, int, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, int, TGetAllInput>,
-        ICrudAppService<TEntity, TEntityDo, TEntityDto, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TGetAllInput>
-        where TEntity : class, IEntity<int>
-        where TEntityDo : class, IEntity<int>
-        where TEntityDto : class, IEntityDto<int>, IHasEntities<TEntitiesDto>
-        where TCreateInputDto : class
-        where TUpdateInputDto : class, IEntityDto<int>
-        where TEntities : class, IEntity<int>, IIsEntities<int>
-        where TEntitiesDo : class, IEntity<int>
-        where TEntitiesDto : class, IEntityDto<int>
-    {
-        protected CrudAppService(ICudDomainService<TEntityDo, int> managerment, IDapperBaseSelect<TEntity, int, TEntities, int> dapperRepository) : base(managerment, dapperRepository)
-        {
-        }
-    }
-
-    public abstract class CrudAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TEntitiesKey, TGetAllInput> :
-        AppServiceBaseSelect<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TEntitiesKey, TGetAllInput>,
-        ICrudAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TEntitiesKey, TGetAllInput>
+    /// <summary>
+    /// 基础应用层服务
+    /// </summary>
+    /// <typeparam name="TEntity"></typeparam>
+    /// <typeparam name="TEntityDo"></typeparam>
+    /// <typeparam name="TEntityDto"></typeparam>
+    /// <typeparam name="TPrimaryKey"></typeparam>
+    /// <typeparam name="TCreateInputDto"></typeparam>
+    /// <typeparam name="TUpdateInputDto"></typeparam>
+    /// <typeparam name="TGetAllInput"></typeparam>
+    public abstract class CrudAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TGetAllInput> :
+        AppServiceBaseSelect<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TGetAllInput>,
+         ICrudAppService<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TGetAllInput>
         where TEntity : class, IEntity<TPrimaryKey>
         where TEntityDo : class, IEntity<TPrimaryKey>
-        where TEntityDto : class, IEntityDto<TPrimaryKey>, IHasEntities<TEntitiesDto>
+        where TEntityDto : class, IEntityDto<TPrimaryKey>
         where TCreateInputDto : class
         where TUpdateInputDto : class, IEntityDto<TPrimaryKey>
-        where TEntities : class, IEntity<TEntitiesKey>, IIsEntities<TPrimaryKey>
-        where TEntitiesDo : class, IEntity<TEntitiesKey>
-        where TEntitiesDto : class, IEntityDto<TEntitiesKey>
     {
-        public ISaasReplenishService SaasReplenish { get; set; }
+        private readonly IDapperBaseSelect<TEntity, TPrimaryKey> _dapperRepository;
 
-        private readonly IDapperBaseSelect<TEntity, TPrimaryKey, TEntities, TEntitiesKey> _dapperRepository;
         private readonly ICudDomainService<TEntityDo, TPrimaryKey> _managerment;
 
+        /// <summary>
+        /// 补货管理接口
+        /// </summary>
+        public ISaasReplenishService SaasReplenish { get; set; }
 
-        public CrudAppService(ICudDomainService<TEntityDo, TPrimaryKey> managerment, IDapperBaseSelect<TEntity, TPrimaryKey, TEntities, TEntitiesKey> dapperRepository) : base(dapperRepository)
+        /// <summary>
+        /// The same Dapper repository is handed to the base class for queries and kept here for the
+        /// pre-delete read.
+        /// </summary>
+        public CrudAppService(ICudDomainService<TEntityDo, TPrimaryKey> managerment, IDapperBaseSelect<TEntity, TPrimaryKey> dapperRepository)
+            : base(dapperRepository)
         {
-            // This no-op default applies until the property is injected, so the replenish step
-            // never meets a null service.
+            // The null replenish service is set as the default, so CheckEntityDoWithValueAsync has
+            // an instance to call even when nothing else is assigned. Because the property is
+            // public and settable, another implementation can replace it later.
             SaasReplenish = NullSaasReplenishService.Instance;
             _managerment = managerment;
             _dapperRepository = dapperRepository;
         }
 
         /// <summary>
-        /// 批量删除
+        /// 批量删除数据
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
         public virtual async Task BatchDeleteAsync(ListKeyDto<TPrimaryKey> input)
         {
+            // The permission check runs before the try block, so a permission failure reaches the
+            // caller as-is. It is not replaced by the friendly delete error.
             CheckChildPermission(SaaChildPersEnum.Delete);
             try
             {
-                // Keys are deleted one at a time. The first failure stops the loop, and keys after
-                // it are not attempted.
-                foreach (var key in input.Ids)
+                // An empty Ids list deletes nothing and returns normally. Duplicate ids are
+                // processed again, and that repeat pass goes through the domain service a second
+                // time.
+                foreach (var id in input.Ids)
                 {
                     try
                     {
-                        var entity = await _dapperRepository.GetAsync(key);
-                        // Each key is deleted only when the pre-delete check returns true. A false
-                        // result skips that key silently, and no error is raised.
-                        var inspection = await CheckBeforeDeletingAsync(entity);
-                        if (inspection)
+                        // The record is read through the Dapper repository only to pass it to the
+                        // pre-delete check. The delete itself goes through the domain service by
+                        // id.
+                        var entity = await _dapperRepository.GetAsync(id);
+                        // When the check returns false the id is skipped without any error. The
+                        // loop then moves on to the next id, so a batch can finish with some
+                        // records left in place.
+                        if (await CheckBeforeDeletingAsync(entity))
                         {
-                            await _managerment.DeleteAsync(key);
+                            await _managerment.DeleteAsync(id);
                         }
-
                     }
                     catch (Exception ex)
                     {
-                        // The failing key is added to the inner message so the original cause
-                        // stays traceable in the inner exception.
-                        throw new Exception($"[Id:{key}]{ex.Message}", ex);
+                        // The failing id is prefixed to the message so it survives into the inner
+                        // exception of the friendly error thrown below. The original exception is
+                        // kept as the inner cause.
+                        throw new Exception($"[Id:{id}]{ex.Message}", ex);
                     }
                 }
             }
-            catch (Exception exception)
+            catch (Exception ex)
             {
-                // Every failure, including the Id-tagged one above, reaches the caller as this
-                // single friendly message, with the detail kept as the inner exception.
-                throw new UserFriendlyException("删除失败!数据已删除或不存在", exception);
+                // Any failure for any id, including one wrapped with its id just above, reaches
+                // the caller only as this single friendly message. The wrapped exception stays
+                // attached as the inner exception. Ids that come before the failing one have
+                // already been deleted, because each id is handled in its own step and nothing
+                // here undoes earlier deletes.
+                throw new UserFriendlyException("删除失败!数据已删除或不存在", ex);
             }
-
         }
 
         /// <summary>
-        /// 检查
+        /// This is the override point that lets derived services veto deleting a single record. The
+        /// default allows every delete.
         /// </summary>
-        /// <param name="entity"></param>
-        /// <returns></returns>
         protected virtual async Task<bool> CheckBeforeDeletingAsync(TEntity entity)
         {
+            await Task.CompletedTask;
             return true;
         }
+
         /// <summary>
-        /// 创建
+        /// 创建实体
         /// </summary>
         /// <param name="inputDto"></param>
         /// <returns></returns>
         public virtual async Task<TEntityDto> CreateAsync(TCreateInputDto inputDto)
         {
+            //验证权限创建新增功能
             CheckChildPermission(SaaChildPersEnum.Create);
             var entityDo = MapToEntityDo(inputDto);
-            // The returned value is discarded, so the replenish step has to fill missing values on
-            // this same instance to affect what is saved.
+            // Checking or filling in values runs after mapping and before the save. Any value it
+            // fills in is therefore both stored and present in the returned DTO.
             await CheckEntityDoWithValueAsync(entityDo);
             await _managerment.CreateAsync(entityDo);
-            // The result is mapped from the saved object, so it reflects the values filled in
-            // before saving.
+
+            // The result is mapped from the entityDo passed to CreateAsync, not from a fresh read.
+            // Values reach the result only if they were written onto that same object.
             return MapToEntityDto(entityDo);
         }
 
         /// <summary>
-        /// 更新
+        /// 修改数据
         /// </summary>
         /// <param name="inputDto"></param>
         /// <returns></returns>
         public virtual async Task<TEntityDto> UpdateAsync(TUpdateInputDto inputDto)
         {
+            //修改权限
             CheckChildPermission(SaaChildPersEnum.Update);
             var entityDo = MapToEntityDo(inputDto);
-            // Updates are filled in the same way as creates, so a field left empty in the input
-            // can be given a value before saving.
+            // The same check and fill-in step that runs on create also runs on update.
             await CheckEntityDoWithValueAsync(entityDo);
+
             await _managerment.UpdateAsync(entityDo);
+
             return MapToEntityDto(entityDo);
         }
 
+        /// <summary>
+        /// 检查值或补充值
+        /// </summary>
+        /// <param name="entityDo"></param>
+        /// <returns></returns>
         protected virtual async Task<TEntityDo> CheckEntityDoWithValueAsync(TEntityDo entityDo)
         {
-            return SaasReplenish.Replenish(entityDo);
+            // The value returned by ReplenishAsync is ignored by CreateAsync and UpdateAsync. An
+            // override therefore has to fill in the same entityDo instance it was given, not a new
+            // object.
+            return await ((IReplenish)this.SaasReplenish).ReplenishAsync(entityDo);
         }
+    }
+    /// <summary>
+    /// 查询应用层服务
+    /// </summary>
+    /// <typeparam name="TEntityDto"></typeparam>
+    /// <typeparam name="TPrimaryKey"></typeparam>
+    /// <typeparam name="TGetAllInput"></typeparam>
+    public interface IAppServiceBaseSelectT<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TGetAllInput> : IAppServiceBaseMapper<TEntityDo, TEntityDto, TPrimaryKey>
+    where TEntity : class, IEntity<TPrimaryKey>
+    where TEntityDo : class, IEntity<TPrimaryKey>
+    where TEntityDto : IEntityDto<TPrimaryKey>
+    {
+        Task<TEntityDto> GetAsync(EntityDto<TPrimaryKey> input);
+        Task<PagedResultDto<TEntityDto>> GetPagedAsync(TGetAllInput input);
+    }
+    /// <summary>
+    /// 查询应用层服务
+    /// </summary>
+    /// <typeparam name="TEntity"></typeparam>
+    /// <typeparam name="TEntityDo"></typeparam>
+    /// <typeparam name="TEntityDto"></typeparam>
+    /// <typeparam name="TPrimaryKey"></typeparam>
+    /// <typeparam name="TCreateInputDto"></typeparam>
+    /// <typeparam name="TUpdateInputDto"></typeparam>
+    /// <typeparam name="TEntities"></typeparam>
+    /// <typeparam name="TEntitiesDo"></typeparam>
+    /// <typeparam name="TEntitiesDto"></typeparam>
+    /// <typeparam name="TEntitiesKey"></typeparam>
+    /// <typeparam name="TGetAllInput"></typeparam>
+    public interface IAppServiceBaseSelect<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TEntitiesKey, TGetAllInput> : IAppServiceBaseMapper<TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntitiesDo, TEntitiesDto, TEntitiesKey>
+        where TEntity : class, IEntity<TPrimaryKey>
+        where TEntityDo : class, IEntity<TPrimaryKey>
+        where TEntityDto : class, IEntityDto<TPrimaryKey>, IHasEntities<TEntitiesDto>
+        where TCreateInputDto : class
+        where TUpdateInputDto : class, IEntityDto<TPrimaryKey>
+        where TEntities : class, IEntity<TEntitiesKey>
+        where TEntitiesDo : class, IEntity<TEntitiesKey>
+        where TEntitiesDto : class, IEntityDto<TEntitiesKey>
+    {
+        /// <summary>
+        /// 获取详情实体[带明细实体]
+        /// </summary>
+        /// <param name="input"></param>
+        /// <returns></returns>
+        Task<TEntityDto> GetAsync(EntityDto<TPrimaryKey> input);
+
+        /// <summary>
+        /// 获取分页列表[带前端分页带明细实体]
+        /// </summary>
+        /// <param name="input"></param>
+        /// <returns></returns>
+        Task<PagedResultDto<TEntityDto>> GetPagedAsync(TGetAllInput input);
+
+    }
+    /// <summary>
+    /// 查询应用层服务
+    /// </summary>
+    /// <typeparam name="TEntity"></typeparam>
+    /// <typeparam name="TEntityDo"></typeparam>
+    /// <typeparam name="TEntityDto"></typeparam>
+    /// <typeparam name="TPrimaryKey"></typeparam>
+    /// <typeparam name="TCreateInputDto"></typeparam>
+    /// <typeparam name="TUpdateInputDto"></typeparam>
+    /// <typeparam name="TGetAllInput"></typeparam>
+    public interface IAppServiceBaseSelect<TEntity, TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TGetAllInput> : IAppServiceBaseMapper<TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto>
+        where TEntity : class, IEntity<TPrimaryKey>
+        where TEntityDo : class, IEntity<TPrimaryKey>
+        where TEntityDto : IEntityDto<TPrimaryKey>
+        where TCreateInputDto : class
+        where TUpdateInputDto : IEntityDto<TPrimaryKey>
+    {
+        Task<TEntityDto> GetAsync(EntityDto<TPrimaryKey> input);
+        Task<PagedResultDto<TEntityDto>> GetPagedAsync(TGetAllInput input);
     }
 }
