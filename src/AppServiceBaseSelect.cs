@@ -104,10 +104,10 @@ namespace Saas.Application.Services
                 pagedInput.PageNumber = pageInput.PageNumber;
                 pagedInput.ItemsPerPage = pageInput.ItemsPerPage;
             }
-            if (input is ISortingResultRequest softingInput)
+            if (input is ISortingResultRequest sortingInput)
             {
-                pagedInput.SortingProperty = softingInput.SortingProperty;
-                pagedInput.Ascending = softingInput.Ascending;
+                pagedInput.SortingProperty = sortingInput.SortingProperty;
+                pagedInput.Ascending = sortingInput.Ascending;
             }
             return pagedInput;
         }

@@ -78,8 +78,7 @@ namespace Saas.Application.Services
                             continue;
 
                         //审核前校验的接口
-                        var checkBefore = await CheckBeforeApprovedAsync(entity);
-                        if (!checkBefore)
+                        if (!await CheckBeforeApprovedAsync(entity))
                             throw new Exception(string.Format("Id:{0}审核前校验失败", id));
 
                         var entityDo = await _managerment.ApprovedAsync(id, true);
@@ -133,8 +132,7 @@ namespace Saas.Application.Services
                             continue;
 
                         //反审核前校验的接口
-                        var checkBefore = await CheckBeforeUnApprovedAsync(entity);
-                        if (!checkBefore)
+                        if (!await CheckBeforeUnApprovedAsync(entity))
                             throw new Exception(string.Format("Id:{0}反审核前校验失败", id));
 
                         var entityDo = await _managerment.UnApprovedAsync(id, true);
@@ -217,10 +215,9 @@ namespace Saas.Application.Services
                         if (entity.State != ApproveState.未审核)
                             throw new Exception("单据已审核,不可删除!");
 
-                        var checkBefore = await CheckBeforeDeletingAsync(entity);
                         // A false result skips this id without error, unlike the approve and
                         // unapprove hooks where false aborts the batch.
-                        if (!checkBefore)
+                        if (!await CheckBeforeDeletingAsync(entity))
                             continue;
 
                         await _managerment.DeleteAsync(id);

@@ -73,15 +73,14 @@ namespace Saas.Application.Services
                     {
                         // The record is read and locked before its state is checked, so the state
                         // check and the state change below act on the same locked row.
-                        var eo = await _dapperRepository.GetAndLockAsync(id);
-                        if (eo == null)
+                        var entity = await _dapperRepository.GetAndLockAsync(id);
+                        if (entity == null)
                             throw new Exception(string.Format("找不到该对象Id:{0}", id));
                         // Already approved records are skipped quietly and left out of the result,
                         // so approving the same Id twice does not fail the batch.
-                        if (eo.State == ApproveState.已审核)
+                        if (entity.State == ApproveState.已审核)
                             continue;
-                        var b = await CheckBeforeApprovedAsync(eo);
-                        if (!b)
+                        if (!await CheckBeforeApprovedAsync(entity))
                             throw new Exception(string.Format("Id:{0}审核前校验失败", id));
                         var entityDo = await _managerment.ApprovedAsync(id, true);
                         result.Add(MapToEntityDto(entityDo));
@@ -131,15 +130,14 @@ namespace Saas.Application.Services
                 {
                     try
                     {
-                        var eo = await _dapperRepository.GetAndLockAsync(id);
-                        if (eo == null)
+                        var entity = await _dapperRepository.GetAndLockAsync(id);
+                        if (entity == null)
                             throw new Exception(string.Format("找不到该对象Id:{0}", id));
                         // Records that are already unapproved are skipped the same way and are not
                         // returned in the result.
-                        if (eo.State == ApproveState.未审核)
+                        if (entity.State == ApproveState.未审核)
                             continue;
-                        var b = await CheckBeforeUnApprovedAsync(eo);
-                        if (!b)
+                        if (!await CheckBeforeUnApprovedAsync(entity))
                             throw new Exception(string.Format("Id:{0}反审核前校验失败", id));
                         var entityDo = await _managerment.UnApprovedAsync(id, true);
                         result.Add(MapToEntityDto(entityDo));
@@ -160,8 +158,8 @@ namespace Saas.Application.Services
 
         protected override async Task<List<TEntitiesDto>> GetEntitiesDtoAsync(TPrimaryKey fid)
         {
-            var bo = await _dapperRepository.GetEntitiesAsync(fid);
-            return MapToEntitiesDtos(bo);
+            var items = await _dapperRepository.GetEntitiesAsync(fid);
+            return MapToEntitiesDtos(items);
         }
         /// <summary>
         /// 批量删除
@@ -186,10 +184,9 @@ namespace Saas.Application.Services
                         // stops the batch at this Id.
                         if (entity.State != ApproveState.未审核)
                             throw new Exception("单据已审核,不可删除!");
-                        var b = await CheckBeforeDeletingAsync(entity);
                         // When the pre-delete check returns false, the record is left alone
                         // without an error, and the loop moves on to the next Id.
-                        if (b)
+                        if (await CheckBeforeDeletingAsync(entity))
                         {
                             await _managerment.DeleteAsync(id);
                         }
@@ -249,10 +246,10 @@ namespace Saas.Application.Services
             // the lookup.
             if (!EqualityComparer<TPrimaryKey>.Default.Equals(entityDo.Id, default))
             {
-                var en = await _dapperRepository.GetAsync(entityDo.Id);
-                if (en == null)
+                var entity = await _dapperRepository.GetAsync(entityDo.Id);
+                if (entity == null)
                     throw new UserFriendlyException("单据已被删除,请刷新!");
-                if (en.State == ApproveState.已审核)
+                if (entity.State == ApproveState.已审核)
                     throw new UserFriendlyException("单据已经审核,不可更改!");
             }
             return entityDo;

@@ -70,38 +70,38 @@ namespace Saas.Application.Services
             {
                 // Ids are handled one at a time in order, and the first failure stops the loop, so
                 // later ids are not processed. An empty Ids list does nothing and succeeds.
-                foreach (var item in input.Ids)
+                foreach (var id in input.Ids)
                 {
                     try
                     {
-                        var x = await _dapperRepository.GetAsync(item);
-                        if (x == null)
+                        var entity = await _dapperRepository.GetAsync(id);
+                        if (entity == null)
                         {
-                            throw new Exception($"找不到该对象Id:{item}");
+                            throw new Exception($"找不到该对象Id:{id}");
                         }
                         // Asking for the state the document already has counts as an error, not a
                         // silent skip.
-                        if (x.IsClosed == input.IsClosed)
+                        if (entity.IsClosed == input.IsClosed)
                         {
                             throw new Exception($"请勿重复操作！");
                         }
                         // Only fully approved documents can be closed or reopened.
-                        if (x.State != ApproveState.已审核)
+                        if (entity.State != ApproveState.已审核)
                         {
-                            throw new Exception($"单据[{x.Id}]未审核!");
+                            throw new Exception($"单据[{entity.Id}]未审核!");
                         }
                         // A false result from the hook skips this id quietly and the loop goes on
                         // to the next one.
-                        if (await CheckBeforeSetClosedAsync(x))
+                        if (await CheckBeforeSetClosedAsync(entity))
                         {
-                            await _managerment.SetClosedAsync(item, input.IsClosed);
+                            await _managerment.SetClosedAsync(id, input.IsClosed);
                         }
                     }
                     catch (Exception ex)
                     {
                         // Prefixes the failing id, so the final message reads like
                         // "...失败![Id:5]请勿重复操作！".
-                        throw new Exception($"[Id:{item}]{ex.Message}", ex);
+                        throw new Exception($"[Id:{id}]{ex.Message}", ex);
                     }
                 }
             }

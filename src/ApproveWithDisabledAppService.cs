@@ -55,29 +55,29 @@ namespace Saas.Application.Services
             {
                 // Stops at the first failing id, and later ids are not processed. An empty Ids
                 // list succeeds without doing anything.
-                foreach (var item in input.Ids)
+                foreach (var id in input.Ids)
                 {
                     try
                     {
-                        var x = await _dapperRepository.GetAsync(item);
-                        if (x == null)
+                        var entity = await _dapperRepository.GetAsync(id);
+                        if (entity == null)
                         {
                             // This UserFriendlyException is still wrapped by the catch below, so
                             // the user sees the id prefix and the outer message.
-                            throw new Abp.UI.UserFriendlyException($"找不到该对象Id:{item}");
+                            throw new Abp.UI.UserFriendlyException($"找不到该对象Id:{id}");
                         }
                         // Unlike closing, there is no approval-state or same-state check here. Any
                         // such rule has to come from this hook.
-                        if (CheckBeforeSetDisableAsync(x))
+                        if (CheckBeforeSetDisableAsync(entity))
                         {
-                            await _managerment.SetDisabledAsync(item, input.IsDisabled);
+                            await _managerment.SetDisabledAsync(id, input.IsDisabled);
                         }
                     }
                     catch (Exception ex)
                     {
                         // Adds the id to the message so the user can tell which record in the
                         // batch failed.
-                        throw new Exception($"[Id:{item}]{ex.Message}", ex);
+                        throw new Exception($"[Id:{id}]{ex.Message}", ex);
                     }
                 }
             }
@@ -136,27 +136,27 @@ namespace Saas.Application.Services
             CheckChildPermission(SaaChildPersEnum.BatchSetDisabledState);
             try
             {
-                foreach (var item in input.Ids)
+                foreach (var id in input.Ids)
                 {
                     try
                     {
                         // Loads through the repository that knows the child-row type, but only the
                         // header entity is checked.
-                        var x = await _dapperRepository.GetAsync(item);
-                        if (x == null)
+                        var entity = await _dapperRepository.GetAsync(id);
+                        if (entity == null)
                         {
-                            throw new Abp.UI.UserFriendlyException($"找不到该对象Id:{item}");
+                            throw new Abp.UI.UserFriendlyException($"找不到该对象Id:{id}");
                         }
                         // A false result skips this id without an error.
-                        if (CheckBeforeSetDisableAsync(x))
+                        if (CheckBeforeSetDisableAsync(entity))
                         {
-                            await _managerment.SetDisabledAsync(item, input.IsDisabled);
+                            await _managerment.SetDisabledAsync(id, input.IsDisabled);
                         }
                     }
                     catch (Exception ex)
                     {
                         // Adds the id so failures stay traceable across a multi-id batch.
-                        throw new Exception($"[Id:{item}]{ex.Message}", ex);
+                        throw new Exception($"[Id:{id}]{ex.Message}", ex);
                     }
                 }
             }

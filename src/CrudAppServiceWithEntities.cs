@@ -75,8 +75,7 @@ namespace Saas.Application.Services
                         var entity = await _dapperRepository.GetAsync(key);
                         // Each key is deleted only when the pre-delete check returns true. A false
                         // result skips that key silently, and no error is raised.
-                        var inspection = await CheckBeforeDeletingAsync(entity);
-                        if (inspection)
+                        if (await CheckBeforeDeletingAsync(entity))
                         {
                             await _managerment.DeleteAsync(key);
                         }
