@@ -180,7 +180,7 @@ namespace Saas.Application.Services
                         var entity = await _dapperRepository.GetAndLockAsync(id);
                         if (entity == null)
                             throw new UserFriendlyException("单据已被删除,请刷新!");
-                        // Only records in the UnPproved state can be deleted. Any other state
+                        // Only records in the unapproved state can be deleted. Any other state
                         // stops the batch at this Id.
                         if (entity.State != ApproveState.未审核)
                             throw new Exception("单据已审核,不可删除!");
