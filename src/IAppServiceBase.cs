@@ -1,7 +1,4 @@
 using Abp.Application.Services;
-using Abp.Application.Services.Dto;
-using Abp.Domain.Entities;
-using Saas.Dapper.Entities;
 
 namespace Saas.Application.Services
 {
@@ -30,22 +27,6 @@ namespace Saas.Application.Services
     /// 映射应用层服务[带明细]
     /// </summary>
     public interface IAppServiceBaseMapper<TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto, TEntitiesDo, TEntitiesDto, TEntitiesKey> : IAppServiceBaseMapper<TEntityDo, TEntityDto, TPrimaryKey, TCreateInputDto, TUpdateInputDto>
-    {
-    }
-
-    /// <summary>
-    /// 基础应用层服务[int主键]
-    /// </summary>
-    public interface ICrudAppService<TEntity, TEntityDo, TEntityDto, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TGetAllInput> :
-        ICrudAppService<TEntity, TEntityDo, TEntityDto, int, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, int, TGetAllInput>
-        where TEntity : class, IEntity<int>
-        where TEntityDo : class, IEntity<int>
-        where TEntityDto : class, IEntityDto<int>, IHasEntities<TEntitiesDto>
-        where TCreateInputDto : class
-        where TUpdateInputDto : class, IEntityDto<int>
-        where TEntities : class, IEntity<int>
-        where TEntitiesDo : class, IEntity<int>
-        where TEntitiesDto : class, IEntityDto<int>
     {
     }
 }

@@ -95,4 +95,20 @@ namespace Saas.Application.Services
         /// <returns></returns>
         Task BatchDeleteAsync(ListKeyDto<TPrimaryKey> input);
     }
+
+    /// <summary>
+    /// 基础应用层服务[int主键]
+    /// </summary>
+    public interface ICrudAppService<TEntity, TEntityDo, TEntityDto, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, TGetAllInput> :
+        ICrudAppService<TEntity, TEntityDo, TEntityDto, int, TCreateInputDto, TUpdateInputDto, TEntities, TEntitiesDo, TEntitiesDto, int, TGetAllInput>
+        where TEntity : class, IEntity<int>
+        where TEntityDo : class, IEntity<int>
+        where TEntityDto : class, IEntityDto<int>, IHasEntities<TEntitiesDto>
+        where TCreateInputDto : class
+        where TUpdateInputDto : class, IEntityDto<int>
+        where TEntities : class, IEntity<int>
+        where TEntitiesDo : class, IEntity<int>
+        where TEntitiesDto : class, IEntityDto<int>
+    {
+    }
 }
